@@ -17,8 +17,8 @@ namespace LuaInterface
 		{
 			UIQGameKit o = Funcs.GetObj(L, 1) as UIQGameKit;
 			// Argument 1 must be a UIQGameKit. Otherwise an error with a traceback is raised;
-			// lua_error does not return normally, and the return value only satisfies the
-			// compiler.
+			// lua_error marks the message, and returning it makes the function's Lua wrapper raise
+			// it.
 			if(o==null){
 				LuaStatic.traceback (L, "nullobj call");
 				LuaDLL.lua_error (L);
