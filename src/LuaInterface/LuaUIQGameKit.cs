@@ -26,21 +26,14 @@ namespace LuaInterface
 			}
 			// Arguments 2–7 are read by position as strings, and argument 8 as a Lua truthiness
 			// flag, where nil and false give false.
-			string appId = null;
-			appId = LuaDLL.lua_tostring (L,2);
-			string appKey = null;
-			appKey = LuaDLL.lua_tostring (L,3);
-			string cpId = null;
-			cpId = LuaDLL.lua_tostring (L,4);
-			string cpToken = null;
-			cpToken = LuaDLL.lua_tostring (L,5);
-			string gameId = null;
-			gameId = LuaDLL.lua_tostring (L,6);
-			string version = null;
-			version = LuaDLL.lua_tostring (L,7);
-			bool debug = false;
-			debug = LuaDLL.lua_toboolean (L,8);
-			bool ret = o.SetupSDK(appId,appKey,cpId,cpToken,gameId,version,debug);
+			string platform = LuaDLL.lua_tostring (L,2);
+			string gameId = LuaDLL.lua_tostring (L,3);
+			string wnsAppId = LuaDLL.lua_tostring (L,4);
+			string appid = LuaDLL.lua_tostring (L,5);
+			string openId = LuaDLL.lua_tostring (L,6);
+			string token = LuaDLL.lua_tostring (L,7);
+			bool isDebug = LuaDLL.lua_toboolean (L,8);
+			bool ret = o.SetupSDK(platform,gameId,wnsAppId,appid,openId,token,isDebug);
 			// Pushes the SDK setup result to Lua as its one return value.
 			LuaDLL.lua_pushboolean (L,ret);
 			return 1;
