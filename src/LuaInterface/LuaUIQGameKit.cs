@@ -58,18 +58,16 @@ namespace LuaInterface
 		[MonoPInvokeCallback(typeof(LuaCSFunction))]
 		public static int LiveStatusChangedDelegate (IntPtr L)
 		{
-			QGameKit.LiveStatus liveStatus = QGameKit.LiveStatus.Unknown;
 			// The integer is cast straight to the enum with no range check, so any number passes
-			// through. The Unknown initializer is always overwritten.
-			liveStatus=(QGameKit.LiveStatus)LuaDLL.lua_tointeger(L,1);
+			// through.
+			QGameKit.LiveStatus liveStatus=(QGameKit.LiveStatus)LuaDLL.lua_tointeger(L,1);
 			UIQGameKit.LiveStatusChangedDelegate (liveStatus);
 			return 0;
 		}
 		[MonoPInvokeCallback(typeof(LuaCSFunction))]
 		public static int CommentReceiveDelegate (IntPtr L)
 		{
-			List<QGameKit.LiveComment> tempList = null;
-			tempList=new List<QGameKit.LiveComment> ();
+			List<QGameKit.LiveComment> tempList=new List<QGameKit.LiveComment> ();
 			// Argument 1 must be a table and the only argument, because gettable(-2) below relies
 			// on it sitting just under the pushed index. An empty table yields an empty list.
 			int length = LuaDLL.lua_objlen(L,1);
@@ -83,7 +81,8 @@ namespace LuaInterface
 					tempObj=(QGameKit.LiveComment)Funcs.GetObj(L,-1);
 				}else{
 					tempObj=null;
-				}					LuaDLL.lua_pop(L,1);
+				}
+				LuaDLL.lua_pop(L,1);
 				tempList.Add(tempObj);
 			}
 			UIQGameKit.CommentReceiveDelegate (tempList);
@@ -104,10 +103,8 @@ namespace LuaInterface
 		[MonoPInvokeCallback(typeof(LuaCSFunction))]
 		public static int WebViewStatusChangedDelegate (IntPtr L)
 		{
-			QGameKit.WebViewStatus webViewStatus = QGameKit.WebViewStatus.Open;
-			// Same as above: the Lua integer becomes a WebViewStatus unchecked, and the Open
-			// default is always replaced.
-			webViewStatus=(QGameKit.WebViewStatus)LuaDLL.lua_tointeger(L,1);
+			// Same as above: the Lua integer becomes a WebViewStatus unchecked.
+			QGameKit.WebViewStatus webViewStatus=(QGameKit.WebViewStatus)LuaDLL.lua_tointeger(L,1);
 			UIQGameKit.WebViewStatusChangedDelegate (webViewStatus);
 			return 0;
 		}
