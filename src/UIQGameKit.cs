@@ -134,7 +134,7 @@ public class UIQGameKit : MonoBehaviour
     /// </summary>
     public static void WebViewStatusChangedDelegate(QGameKit.WebViewStatus status)
     {
-        (GUIRoot.GetUICamera()).enabled = (status == QGameKit.WebViewStatus.Partial || status == QGameKit.WebViewStatus.FullScreen) ? false : true;
+        GUIRoot.GetUICamera().enabled = !(status == QGameKit.WebViewStatus.Partial || status == QGameKit.WebViewStatus.FullScreen);
     }
     
     public void OnApplicationQuit()
