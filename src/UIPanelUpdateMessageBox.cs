@@ -30,7 +30,7 @@ public class UIPanelUpdateMessageBox : MonoBehaviour
     void Start()
     {
         m_sleepId = SleepTimeoutManager.Instance.addController();
-        SleepTimeoutManager.Instance.setController(m_sleepId, 30000, -1);
+        SleepTimeoutManager.Instance.setController(m_sleepId, 30000, SleepTimeout.NeverSleep);
         // Releases the sleep controller after 30 seconds, so the screen-awake hold only lasts that
         // long.
         StartCoroutine(DelayCall(30.0f, () =>
